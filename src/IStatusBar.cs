@@ -1,0 +1,7 @@
+namespace PelsaVo
+{
+    public interface IStatusBar
+    {
+        int GetHeight();
+    }
+}
