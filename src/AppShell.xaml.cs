@@ -1,4 +1,3 @@
-using PelsaVo.scripts;
 using Microsoft.Maui.Controls;
 
 namespace PelsaVo

@@ -6,8 +6,6 @@ using Microsoft.Maui.Platform;
 using Newtonsoft.Json;
 using PelsaVo.Models;
 using Mopups.Services;
-using PelsaVo.Popups;
-using PelsaVo.Services;
 
 namespace PelsaVo;
 

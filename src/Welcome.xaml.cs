@@ -1,4 +1,3 @@
-using PelsaVo.Controls;
 using PelsaVo.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

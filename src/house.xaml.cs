@@ -1,4 +1,3 @@
-using PelsaVo.Resources.Services;
 using SkiaSharp;
 using SkiaSharp.Views.Maui;
 

@@ -119,7 +119,7 @@ namespace PelsaVo.Data
 
         // Jobs
         // Update a job if exisits, otherwise insert.
-        public async void UpdateJob(string InstallerID, string JobID, string Name, string Address, string ProviderID, string MPRN, string MPAN1, string MPAN2, string AppointmentDate, string AppointmentTime, string Postcode)
+        public async Task UpdateJob(string InstallerID, string JobID, string Name, string Address, string ProviderID, string MPRN, string MPAN1, string MPAN2, string AppointmentDate, string AppointmentTime, string Postcode)
         {
             try
             {
