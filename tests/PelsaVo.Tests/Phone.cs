@@ -18,7 +18,9 @@ static class Phone
 
     static readonly string root = FindRoot(AppContext.BaseDirectory);
 
-    public static string Root => root;
+    public static string HostDll => Path.Combine(root, "stubs/Host/bin", configuration, "net10.0/Host.dll");
+
+    public const string NoApi = "http://127.0.0.1:9/api/";
 
     static string FindRoot(string folder) =>
         File.Exists(Path.Combine(folder, "PelsaVo.slnx")) ? folder : FindRoot(Path.GetDirectoryName(folder.TrimEnd('/')));
@@ -33,7 +35,7 @@ static class Phone
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
-        foreach (string argument in new[] { Path.Combine(root, "stubs/Host/bin", configuration, "net10.0/Host.dll"), "--data", dataFolder, "--api", api })
+        foreach (string argument in new[] { HostDll, "--data", dataFolder, "--api", api })
         {
             start.ArgumentList.Add(argument);
         }
@@ -49,6 +51,17 @@ static class Phone
         return output + errors.Result;
     }
 
+    /// <summary>Activates a new device in Welcome with this email and activation code.</summary>
+    public static string[] Activate(string email, string code) =>
+        ["type activationID " + email, "type activationCode " + code, "tap activate"];
+
+    /// <summary>From Home (supplier mode), offline: a survey the householder refuses, then Unsent Surveys, back online.</summary>
+    public static readonly string[] RefusedSurveyOffline =
+        ["offline", "select Suppliers 0", "tap Start New Survey", "type postcode1 SW1A", "type postcode2 1AA", "type MPRN 1234567890",
+         "tap submit", "answer OK", "tap screen1Exit", "select reason 0", "tap screen1Next", "answer OK", "tap exitSurvey", "tap Unsent Surveys", "online"];
+
+    public static T[] Join<T>(params T[][] parts) => parts.SelectMany(p => p).ToArray();
+
     /// <summary>A data folder holding the app's database with this device and these suppliers.</summary>
     public static string Seed(appModel device, params supplierModel[] suppliers)
     {
@@ -61,5 +74,54 @@ static class Phone
         db.Insert(device);
         db.InsertAll(suppliers);
         return folder;
+    }
+}
+
+/// <summary>The API stand-in (stubs/ApiServer) on a free loopback port, its state in a new folder.</summary>
+sealed class Api : IDisposable
+{
+    readonly Process process;
+    readonly System.Text.StringBuilder output = new();
+
+    public Api()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Folder = Phone.NewDataFolder();
+        Url = "http://127.0.0.1:" + port + "/api/";
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+        foreach (string argument in new[] { Phone.HostDll.Replace("/Host/", "/ApiServer/").Replace("Host.dll", "ApiServer.dll"), "--urls", "http://127.0.0.1:" + port, "--state", Folder })
+        {
+            start.ArgumentList.Add(argument);
+        }
+        var listening = new ManualResetEventSlim();
+        process = new Process { StartInfo = start };
+        process.OutputDataReceived += (sender, e) =>
+        {
+            lock (output) { output.AppendLine(e.Data); }
+            if (e.Data?.Contains("listening") == true) { listening.Set(); }
+        };
+        process.Start();
+        process.BeginOutputReadLine();
+        listening.Wait(TimeSpan.FromSeconds(30));
+    }
+
+    public string Folder { get; }
+    public string Url { get; }
+
+    /// <summary>What it printed: the mails it "sent".</summary>
+    public string Output
+    {
+        get { lock (output) { return output.ToString(); } }
+    }
+
+    public System.Text.Json.Nodes.JsonNode State => System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Folder, "state.json")));
+
+    public void Dispose()
+    {
+        process.Kill();
+        process.WaitForExit();
     }
 }
