@@ -125,7 +125,7 @@ namespace PelsaVo
 			}
 
 			// Store the New Password in the local database
-			App.Database.UpdateDeviceID (App.installerID, App.installerName, password.Text.ToString (), App.subscribed);
+			App.Database.UpdateDeviceID (App.installerID, App.resetEmail, password.Text.ToString (), App.subscribed);
 
 			// Now use your shiny new password to try and log in like all the other times before this was necessary:
 			App.Current.MainPage = new AppShell ();

@@ -20,6 +20,8 @@ for (int i = 0; i + 1 < args.Length; i += 2)
     }
 }
 
+// The phone is set to UK English, as its users are.
+System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("en-GB");
 var ui = new UiThread();
 var essentials = new DeviceEssentials(dataFolder);
 var device = new Phone(ui, essentials);

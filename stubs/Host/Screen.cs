@@ -99,7 +99,7 @@ sealed partial class Phone
         {
             Console.WriteLine("  toolbar: " + string.Join(" / ", front.ToolbarItems.Select(t => t.Text)));
         }
-        if (window.Page is Shell shell)
+        if (window.Page is Shell shell && front is not PopupPage)
         {
             Console.WriteLine("  flyout: " + string.Join(" / ", shell.Items.Select(i => i.Title)));
         }

@@ -29,26 +29,53 @@ static class Phone
 
     public static string Run(string dataFolder, string api, params string[] lines)
     {
-        var start = new ProcessStartInfo("dotnet")
+        using var session = new Session(dataFolder, api);
+        session.Type(lines);
+        return session.End();
+    }
+
+    /// <summary>A running app: lines typed now are done in turn, after those typed before.</summary>
+    public sealed class Session : IDisposable
+    {
+        readonly Process host;
+        readonly Task<string> output;
+        readonly Task<string> errors;
+
+        public Session(string dataFolder, string api)
         {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-        };
-        foreach (string argument in new[] { HostDll, "--data", dataFolder, "--api", api })
-        {
-            start.ArgumentList.Add(argument);
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            foreach (string argument in new[] { HostDll, "--data", dataFolder, "--api", api })
+            {
+                start.ArgumentList.Add(argument);
+            }
+            host = Process.Start(start);
+            output = host.StandardOutput.ReadToEndAsync();
+            errors = host.StandardError.ReadToEndAsync();
         }
-        using Process host = Process.Start(start);
-        Task<string> errors = host.StandardError.ReadToEndAsync();
-        foreach (string line in lines)
+
+        public void Type(params string[] lines)
         {
-            host.StandardInput.WriteLine(line);
+            foreach (string line in lines)
+            {
+                host.StandardInput.WriteLine(line);
+            }
+            host.StandardInput.Flush();
         }
-        host.StandardInput.Close();
-        string output = host.StandardOutput.ReadToEnd();
-        host.WaitForExit();
-        return output + errors.Result;
+
+        /// <summary>Ends the input and answers all the app printed.</summary>
+        public string End()
+        {
+            host.StandardInput.Close();
+            host.WaitForExit();
+            return output.Result + errors.Result;
+        }
+
+        public void Dispose() => host.Dispose();
     }
 
     /// <summary>Activates a new device in Welcome with this email and activation code.</summary>
@@ -115,6 +142,21 @@ sealed class Api : IDisposable
     public string Output
     {
         get { lock (output) { return output.ToString(); } }
+    }
+
+    /// <summary>Waits for the n-th printed line that holds the pattern, and answers its first group.</summary>
+    public string WaitFor(string pattern, int n = 1)
+    {
+        for (int i = 0; i < 600; i++)
+        {
+            var matches = System.Text.RegularExpressions.Regex.Matches(Output, pattern);
+            if (matches.Count >= n)
+            {
+                return matches[n - 1].Groups[1].Value;
+            }
+            Thread.Sleep(50);
+        }
+        throw new TimeoutException("the API stand-in printed no " + pattern);
     }
 
     public System.Text.Json.Nodes.JsonNode State => System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Folder, "state.json")));
