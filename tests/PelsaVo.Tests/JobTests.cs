@@ -38,8 +38,8 @@ public class JobTests
         string output;
         using (var session = new Phone.Session(device, api.Url))
         {
-            session.Type(Phone.Join(Phone.Activate("ann@example.com", "sunny2"),
-                ["type password Secret123", "type password2 Secret123", "tap activate", "tap Lock App", "tap reset", "answer OK", "tap cancel", "tap reset"]));
+            session.Type(Phone.Join(Phone.Activate("ANN42", "sunny2"),
+                ["type email ann@example.com", "type password Secret123", "type password2 Secret123", "tap activate", "tap Lock App", "tap reset", "answer OK", "tap cancel", "tap reset"]));
             string code = api.WaitFor(@"mail to ann@example.com: your password reset code is (\d{6})", 2);
             session.Type("answer OK", "type resetCode 000000", "type password NewPass99", "type password2 NewPass99", "tap reactivate", "answer OK",
                 "type resetCode " + code, "tap reactivate");
@@ -48,6 +48,8 @@ public class JobTests
 
         InOrder(output, "page: resetPassword", "page: capturePassword", "page: resetPassword", "alert: Reset Code | Sorry - you entered and incorrect Reset Code", "page: InstallerHomeList");
         Assert.Contains("page: InstallerHomeList", Phone.Run(device, api.Url, "type password NewPass99", "tap login"));
+        using var db = Database(device);
+        Assert.Equal("ann@example.com", db.Table<appModel>().Single().email);
     }
 
     [Fact]
