@@ -9,11 +9,9 @@ namespace PelsaVo.Tests;
 /// <summary>Each job of the app, run from its start on the device stand-in as a user would.</summary>
 public class JobTests
 {
-    static readonly supplierModel green = new supplierModel { id = 1, name = "Green Energy", activation_code = "installer_green1", subscription = "" };
-
     static string Device(string subscription = "") => Phone.Seed(
         new appModel { deviceGUID = "u1", userID = "5", userName = "ann@example.com", email = "ann@example.com", password = "Secret123", subscription = subscription },
-        subscription == "on" ? new supplierModel { id = 2, name = "Sunny Power", activation_code = "installer_sunny2", subscription = "on" } : green);
+        subscription == "on" ? new supplierModel { id = 2, name = "Sunny Power", activation_code = "installer_sunny2", subscription = "on" } : Phone.Green);
 
     static SQLiteConnection Database(string device) => new SQLiteConnection(Path.Combine(device, "surveys.db3"));
 

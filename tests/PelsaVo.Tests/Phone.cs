@@ -22,6 +22,9 @@ static class Phone
 
     public const string NoApi = "http://127.0.0.1:9/api/";
 
+    /// <summary>The unsubscribed supplier of the API stand-in's seed, as the device stores it.</summary>
+    public static supplierModel Green => new supplierModel { id = 1, name = "Green Energy", activation_code = "installer_green1", subscription = "" };
+
     static string FindRoot(string folder) =>
         File.Exists(Path.Combine(folder, "PelsaVo.slnx")) ? folder : FindRoot(Path.GetDirectoryName(folder.TrimEnd('/')));
 

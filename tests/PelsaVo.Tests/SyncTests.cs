@@ -63,7 +63,7 @@ public class SyncTests
         Assert.Equal("No Time", api.State["surveys"].AsArray().Single()["survey_refused"].ToString());
 
         string unknown = Phone.Seed(new appModel { deviceGUID = "u9", userID = "99", userName = "old@example.com", subscription = "" },
-            new supplierModel { id = 1, name = "Green Energy", activation_code = "installer_green1", subscription = "" });
+            Phone.Green);
         string down = Phone.Run(unknown, Phone.NoApi, Phone.Join(Phone.RefusedSurveyOffline, ["tap buttonSendSurveys", "answer OK", "show"]));
         Assert.Contains("alert: Oops | Something went wrong!", down);
         Assert.Contains("0: Postcode: SW1A1AA", down);
