@@ -156,8 +156,8 @@ public partial class App : Application
     }
 
     /// <summary>
-    /// Fetches this installer's jobs and stores each one: the count of jobs added or changed, 0
-    /// when offline or on an error.
+    /// Sends the queued surveys, then fetches this installer's jobs and stores each one: the count
+    /// of jobs added or changed, 0 when offline or on an error.
     /// </summary>
     public static async Task<int> GetJobs()
     {
@@ -165,6 +165,9 @@ public partial class App : Application
         {
             return 0;
         }
+
+        // A job whose survey is still queued is listed by the API until the survey arrives.
+        await SendSurveys();
 
         string answer = await GetData("jobs", "installer_id=" + Uri.EscapeDataString(installerID) + "&device_uuid=" + Uri.EscapeDataString(device_uuid));
         if (answer.StartsWith("ERROR ", StringComparison.Ordinal))

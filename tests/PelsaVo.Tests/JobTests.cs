@@ -75,17 +75,20 @@ public class JobTests
             ["tap Add Supplier", "type activationCode sunny2", "tap activate", "answer OK",
              "type password Secret123", "type password2 Secret123", "tap activate",
              "tap Add Supplier", "type activationCode SUNNY2", "tap activate", "answer OK",
-             "tap Refresh Jobs", "answer OK", "show", "select Jobs 1", "tap Start Survey", "show", "back",
-             "select Jobs 2", "menu Jobs 2 VOID", "answer Yes", "show", "select Jobs 0", "tap Start Survey", "answer Sunny Power"]));
+             "tap Refresh Jobs", "answer OK", "show", "select Jobs 1", "tap Start Survey", "show",
+             "tap submit", "answer OK", "tap screen1Exit", "select reason 0", "tap screen1Next", "answer OK", "tap exitSurvey",
+             "select Jobs 1", "menu Jobs 1 VOID", "answer Yes", "show", "select Jobs 0", "tap Start Survey", "answer Sunny Power"]));
 
+        Assert.DoesNotContain("JOB-1001", output[output.IndexOf("page: surveyEnd")..]);
         InOrder(output, "alert: Done! | New Supplier was added.", "page: managePassword", "page: InstallerHomeList",
             "alert: Message | That Supplier Code has already been Activated on this Device :)",
             "alert: Jobs | 3 Job(s) have been added or updated!", "1: JOB-1001  -  SW1A 1AA  -  Today 09:00",
             "page: surveyPage1", "postcode1 Entry \"SW1A\"", "postcode2 Entry \"1AA\"", "MPRN Entry \"1234567890\"", "MPAN11 Entry \"01\"", "MPAN22 Entry \"34567890\"",
-            "alert: Are you sure? | Are you sure you want to VOID Job JOB-1002", "Jobs list, 3 rows",
+            "page: surveyEnd", "alert: Are you sure? | Are you sure you want to VOID Job JOB-1002", "Jobs list, 2 rows",
             "choose: For Which Supplier? [Green Energy / Sunny Power / Cancel]", "page: surveyPage1");
         Assert.DoesNotContain("JOB-1002", output[output.LastIndexOf("Jobs list")..]);
-        Assert.Contains("JOB-1002", api.State["closed_jobs"].AsArray().Select(j => j.ToString()));
+        Assert.Equal(["JOB-1001", "JOB-1002"], api.State["closed_jobs"].AsArray().Select(j => j.ToString()).Order());
+        Assert.Equal("JOB-1001", (string)api.State["surveys"][0]["external_job_id"]);
     }
 
     [Fact]
