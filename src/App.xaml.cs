@@ -156,8 +156,8 @@ public partial class App : Application
     }
 
     /// <summary>
-    /// Sends the queued surveys, then fetches this installer's jobs and stores each one: the count
-    /// of jobs added or changed, 0 when offline or on an error.
+    /// Fetches this installer's jobs and stores each one whose survey is not queued here: the
+    /// count of jobs added or changed, 0 when offline or on an error.
     /// </summary>
     public static async Task<int> GetJobs()
     {
@@ -166,8 +166,9 @@ public partial class App : Application
             return 0;
         }
 
-        // A job whose survey is still queued is listed by the API until the survey arrives.
-        await SendSurveys();
+        // The API lists a job until its survey arrives, so a job finished here stays removed while
+        // its survey is queued. Read before the fetch: a survey gone by then has reached the API.
+        List<string> queued = (await Database.GetSurveyItemsAsync("")).ConvertAll(s => JObject.Parse(s.surveyData)["external_job_id"]?.ToString());
 
         string answer = await GetData("jobs", "installer_id=" + Uri.EscapeDataString(installerID) + "&device_uuid=" + Uri.EscapeDataString(device_uuid));
         if (answer.StartsWith("ERROR ", StringComparison.Ordinal))
@@ -179,6 +180,10 @@ public partial class App : Application
         int count = 0;
         foreach (Models.jsonJobItem job in JsonConvert.DeserializeObject<Models.jsonJob>(answer).Data ?? [])
         {
+            if (queued.Contains(job.JobID))
+            {
+                continue;
+            }
             Models.jobModel known = stored.Find(j => j.job_id == job.JobID);
             if (known == null || (known.name, known.address, known.postcode, known.mprn, known.mpan1, known.mpan2, known.appointment_date, known.appointment_time)
                 != (job.Name, job.Address, job.Postcode, job.Mprn, job.Mpan1, job.Mpan2, job.AppointmentDate, job.AppointmentTime))
