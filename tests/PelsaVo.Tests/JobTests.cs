@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using PelsaVo.Models;
-using SQLite;
 using Xunit;
 
 namespace PelsaVo.Tests;
@@ -12,8 +11,6 @@ public class JobTests
     static string Device(string subscription = "") => Phone.Seed(
         new appModel { deviceGUID = "u1", userID = "5", userName = "ann@example.com", email = "ann@example.com", password = "Secret123", subscription = subscription },
         subscription == "on" ? new supplierModel { id = 2, name = "Sunny Power", activation_code = "installer_sunny2", subscription = "on" } : Phone.Green);
-
-    static SQLiteConnection Database(string device) => new SQLiteConnection(Path.Combine(device, "surveys.db3"));
 
     static void InOrder(string output, params string[] parts) =>
         Assert.Matches(string.Join("[\\s\\S]*", parts.Select(Regex.Escape)), output);
@@ -46,7 +43,7 @@ public class JobTests
 
         InOrder(output, "page: resetPassword", "page: capturePassword", "page: resetPassword", "alert: Reset Code | Sorry - you entered and incorrect Reset Code", "page: InstallerHomeList");
         Assert.Contains("page: InstallerHomeList", Phone.Run(device, api.Url, "type password NewPass99", "tap login"));
-        using var db = Database(device);
+        using var db = Phone.Database(device);
         Assert.Equal("ann@example.com", db.Table<appModel>().Single().email);
     }
 
@@ -60,7 +57,7 @@ public class JobTests
             ["refresh Suppliers", "select Suppliers 0", "tap Start New Survey", "back", "menu Suppliers 0 Remove", "answer Yes", "show"]));
 
         InOrder(output, "page: InstallerHomeList", "page: surveyPage1", "page: InstallerHomeList", "Suppliers list, 0 rows");
-        using var db = Database(device);
+        using var db = Phone.Database(device);
         Assert.Empty(db.Table<supplierModel>().ToList());
         Assert.Equal("JOB-3001", db.Table<jobModel>().Single().job_id);
     }
@@ -95,7 +92,7 @@ public class JobTests
     public void UnsentSurveysDeleteAndReport()
     {
         string device = Device();
-        using (var db = Database(device))
+        using (var db = Phone.Database(device))
         {
             db.Insert(new surveyModel { surveyData = "{\"postcode\": \"SW1A1AA\", \"survey_start_date\": \"2026-12-01 10:00:00\"}", processedData = "" });
         }
@@ -112,7 +109,7 @@ public class JobTests
     public void SettingsRunsSupportCodes()
     {
         string device = Device();
-        using (var db = Database(device))
+        using (var db = Phone.Database(device))
         {
             db.Insert(new surveyModel { surveyData = "{}", processedData = "" });
         }
@@ -121,7 +118,7 @@ public class JobTests
             "tap Settings", "tap run", "answer OK", "type supportCode XYZ", "tap run", "answer OK", "type supportCode dasvy", "tap run", "answer OK");
 
         InOrder(output, "alert: Oops | Please enter a Support Code!", "alert: Oops | That Support Code was not recognised.", "alert: Done! | Support Code dasvy was run");
-        using var check = Database(device);
+        using var check = Phone.Database(device);
         Assert.Empty(check.Table<surveyModel>().ToList());
         Assert.Single(check.Table<supplierModel>().ToList());
     }
@@ -143,7 +140,7 @@ public class JobTests
         InOrder(output, "alert: Invalid Postcode", "page: surveyPage2", "page: surveyPage3", "page: house", "page: room",
             "page: popup newpopupWindow", "£7.00", "page: house", "btnDone Button \"Continue\"\n",
             "page: surveySummary", "totalValue Label \"£ 19 per year!\"", "page: surveyEmail", "page: popup newpopupWindow", "page: surveyEnd");
-        using (var db = Database(device))
+        using (var db = Phone.Database(device))
         {
             JObject survey = JObject.Parse(db.Table<surveyModel>().Single().surveyData);
             Assert.Equal(("SW1A1AA", "1234567890", 19.0, 1, "ANN@EXAMPLE.COM"),

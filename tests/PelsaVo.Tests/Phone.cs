@@ -18,7 +18,8 @@ static class Phone
 
     static readonly string root = FindRoot(AppContext.BaseDirectory);
 
-    public static string HostDll => Path.Combine(root, "stubs/Host/bin", configuration, "net10.0/Host.dll");
+    /// <summary>The built program of the stand-in stubs/NAME.</summary>
+    public static string Built(string name) => Path.Combine(root, "stubs", name, "bin", configuration, "net10.0", name + ".dll");
 
     public const string NoApi = "http://127.0.0.1:9/api/";
 
@@ -52,7 +53,7 @@ static class Phone
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
-            foreach (string argument in new[] { HostDll, "--data", dataFolder, "--api", api })
+            foreach (string argument in new[] { Built("Host"), "--data", dataFolder, "--api", api })
             {
                 start.ArgumentList.Add(argument);
             }
@@ -92,11 +93,14 @@ static class Phone
 
     public static T[] Join<T>(params T[][] parts) => parts.SelectMany(p => p).ToArray();
 
+    /// <summary>The app's database in a data folder.</summary>
+    public static SQLiteConnection Database(string folder) => new SQLiteConnection(Path.Combine(folder, "surveys.db3"));
+
     /// <summary>A data folder holding the app's database with this device and these suppliers.</summary>
     public static string Seed(appModel device, params supplierModel[] suppliers)
     {
         string folder = NewDataFolder();
-        using var db = new SQLiteConnection(Path.Combine(folder, "surveys.db3"));
+        using var db = Database(folder);
         db.CreateTable<appModel>();
         db.CreateTable<supplierModel>();
         db.CreateTable<surveyModel>();
@@ -122,7 +126,7 @@ sealed class Api : IDisposable
         Folder = Phone.NewDataFolder();
         Url = "http://127.0.0.1:" + port + "/api/";
         var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-        foreach (string argument in new[] { Phone.HostDll.Replace("/Host/", "/ApiServer/").Replace("Host.dll", "ApiServer.dll"), "--urls", "http://127.0.0.1:" + port, "--state", Folder })
+        foreach (string argument in new[] { Phone.Built("ApiServer"), "--urls", "http://127.0.0.1:" + port, "--state", Folder })
         {
             start.ArgumentList.Add(argument);
         }

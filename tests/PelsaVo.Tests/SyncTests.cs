@@ -1,5 +1,4 @@
 using PelsaVo.Models;
-using SQLite;
 using Xunit;
 
 namespace PelsaVo.Tests;
@@ -24,7 +23,7 @@ public class SyncTests
         Assert.Contains("0: Green Energy", output);
         var linked = api.State["devices"].AsArray().Single(d => d["installer_id"] != null);
         Assert.Equal("ann@example.com", api.State["installers"][0]["email"].ToString());
-        using var db = new SQLiteConnection(Path.Combine(device, "surveys.db3"));
+        using var db = Phone.Database(device);
         Assert.Equal(linked["device_uuid"].ToString(), db.Table<appModel>().Single().deviceGUID);
     }
 
@@ -45,7 +44,7 @@ public class SyncTests
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "Job\\(s\\) have been added"));
         Assert.Contains("alert: Jobs | 2 Job(s) have been added or updated!", output);
         Assert.Contains("Jobs list, 3 rows", output);
-        using var db = new SQLiteConnection(Path.Combine(device, "surveys.db3"));
+        using var db = Phone.Database(device);
         Assert.Equal(["JOB-1001", "JOB-1002"], db.Table<jobModel>().OrderBy(j => j.job_id).ToList().Select(j => j.job_id));
         var stored = db.Table<appModel>().Single();
         Assert.Equal(("ann@example.com", "Secret123", "on"), (stored.email, stored.password, stored.subscription));
