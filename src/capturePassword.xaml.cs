@@ -31,7 +31,7 @@ public partial class capturePassword : ContentPage
         {
             await DisplayAlert("Incorrect Password", "Please enter a Password!", "OK");
         }
-        else if (this.password.Text.ToString() == @password_1[0].password)
+        else if (Data.surveyDatabase.PasswordMatches(this.password.Text.ToString(), @password_1[0].password))
         {
             Application.Current.MainPage = new AppShell();
         }

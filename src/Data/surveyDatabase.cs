@@ -1,3 +1,5 @@
+using System.Security.Cryptography;
+using System.Text;
 using SQLite;
 using PelsaVo.Models;
 
@@ -109,12 +111,28 @@ namespace PelsaVo.Data
         {
             try
             {
-                await database.ExecuteAsync("UPDATE appModel SET email = ?, password = ?, subscription = ? WHERE UserID = ?", email, password, subscription, userID);
+                await database.ExecuteAsync("UPDATE appModel SET email = ?, password = ?, subscription = ? WHERE UserID = ?", email, HashPassword(password), subscription, userID);
             }
             catch (Exception ex)
             {
                 Console.Write(ex.Message);
             }
+        }
+
+        // The password is kept as a salted hash, "pbkdf2$salt$hash" in Base64, never as the text typed.
+        public static string HashPassword(string password, byte[] salt = null)
+        {
+            salt ??= RandomNumberGenerator.GetBytes(16);
+            return "pbkdf2$" + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(password, salt, 100000, HashAlgorithmName.SHA256, 32));
+        }
+
+        // A password stored before it was hashed is still compared as the text it is.
+        public static bool PasswordMatches(string password, string stored)
+        {
+            string[] parts = (stored ?? "").Split('$');
+            if (parts.Length != 3 || parts[0] != "pbkdf2")
+                return password == stored;
+            return CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(HashPassword(password, Convert.FromBase64String(parts[1]))), Encoding.UTF8.GetBytes(stored));
         }
 
         // Jobs

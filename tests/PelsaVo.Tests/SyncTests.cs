@@ -47,7 +47,8 @@ public class SyncTests
         using var db = Phone.Database(device);
         Assert.Equal(["JOB-1001", "JOB-1002"], db.Table<jobModel>().OrderBy(j => j.job_id).ToList().Select(j => j.job_id));
         var stored = db.Table<appModel>().Single();
-        Assert.Equal(("ann@example.com", "Secret123", "on"), (stored.email, stored.password, stored.subscription));
+        Assert.Equal(("ann@example.com", "on"), (stored.email, stored.subscription));
+        Assert.DoesNotContain("Secret123", stored.password);
     }
 
     [Fact]
