@@ -80,6 +80,8 @@ public partial class SupplierAdd : ContentPage
                     {
                         await DisplayAlert("Oops", "Please check the Activation Code you entered" +
                        " - and try again.", "OK");
+                        activate.IsEnabled = true;
+                        return;
                     }
 
                     else
@@ -112,7 +114,7 @@ public partial class SupplierAdd : ContentPage
                             }
 
                             App.Database.InsertSupplier(supplier.Id.ToString(), supplier.ActivationCode.ToString(),
-                            supplier.Name.ToString(), supplier.Email.ToString(), supplier.Logo.ToString(), "",
+                            supplier.Name.ToString(), supplier.Email ?? "", supplier.Logo ?? "", "",
                             supplier.UpdatedAt.ToString(), supplier.CreatedAt.ToString(), supplier.Subscription.ToString());
 
                             // The device flag is recomputed from all subscribed suppliers, not
@@ -151,8 +153,8 @@ public partial class SupplierAdd : ContentPage
             sM = null;
             activate.IsEnabled = true;
 
-            // This navigation also runs after an error alert from the activation server, when
-            // passwordSetupRequired is still false, so the user always leaves for the shell.
+            // Reached once the supplier is added or found; after an error from the activation
+            // server the user stayed on this page to try again.
             if (passwordSetupRequired)
             {
                 Application.Current.MainPage = new managePassword();

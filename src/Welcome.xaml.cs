@@ -165,7 +165,7 @@ public partial class Welcome : ContentPage
 
 
                 App.Database.InsertSupplier(supp.Id.ToString(), supp.ActivationCode.ToString(),
-                supp.Name.ToString(), supp.Email.ToString(), supp.Logo.ToString(),
+                supp.Name.ToString(), supp.Email ?? "", supp.Logo ?? "",
                 "", supp.UpdatedAt.ToString(), supp.CreatedAt.ToString(),
                 subscribed);
 

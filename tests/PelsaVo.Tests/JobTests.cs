@@ -54,11 +54,13 @@ public class JobTests
         string device = Phone.NewDataFolder();
 
         string output = Phone.Run(device, api.Url, Phone.Join(Phone.Activate("ann@example.com", "green1"),
-            ["refresh Suppliers", "select Suppliers 0", "tap Start New Survey", "back", "menu Suppliers 0 Remove", "answer Yes", "show"]));
+            ["refresh Suppliers", "select Suppliers 0", "tap Start New Survey", "back", "menu Suppliers 0 Remove", "answer Yes", "show",
+             "tap Add Supplier", "type activationCode breeze3", "tap activate", "answer OK"]));
 
-        InOrder(output, "page: InstallerHomeList", "page: surveyPage1", "page: InstallerHomeList", "Suppliers list, 0 rows");
+        InOrder(output, "page: InstallerHomeList", "page: surveyPage1", "page: InstallerHomeList", "Suppliers list, 0 rows",
+            "alert: Done! | New Supplier was added.", "page: managePassword");
         using var db = Phone.Database(device);
-        Assert.Empty(db.Table<supplierModel>().ToList());
+        Assert.Equal(("Breeze Gas", "", ""), db.Table<supplierModel>().ToList().Select(s => (s.name, s.email, s.logo)).Single());
         Assert.Equal("JOB-3001", db.Table<jobModel>().Single().job_id);
     }
 
@@ -69,7 +71,7 @@ public class JobTests
         string device = Phone.NewDataFolder();
 
         string output = Phone.Run(device, api.Url, Phone.Join(Phone.Activate("ann@example.com", "green1"),
-            ["tap Add Supplier", "type activationCode sunny2", "tap activate", "answer OK",
+            ["tap Add Supplier", "type activationCode nosuch", "tap activate", "answer OK", "type activationCode sunny2", "tap activate", "answer OK",
              "type password Secret123", "type password2 Secret123", "tap activate",
              "tap Add Supplier", "type activationCode SUNNY2", "tap activate", "answer OK",
              "tap Refresh Jobs", "answer OK", "show", "select Jobs 1", "tap Start Survey", "show",
@@ -77,7 +79,8 @@ public class JobTests
              "select Jobs 1", "menu Jobs 1 VOID", "answer Yes", "show", "select Jobs 0", "tap Start Survey", "answer Sunny Power"]));
 
         Assert.DoesNotContain("JOB-1001", output[output.IndexOf("page: surveyEnd")..]);
-        InOrder(output, "alert: Done! | New Supplier was added.", "page: managePassword", "page: InstallerHomeList",
+        InOrder(output, "alert: Oops | Please check the Activation Code you entered - and try again.",
+            "alert: Done! | New Supplier was added.", "page: managePassword", "page: InstallerHomeList",
             "alert: Message | That Supplier Code has already been Activated on this Device :)",
             "alert: Jobs | 3 Job(s) have been added or updated!", "1: JOB-1001  -  SW1A 1AA  -  Today 09:00",
             "page: surveyPage1", "postcode1 Entry \"SW1A\"", "postcode2 Entry \"1AA\"", "MPRN Entry \"1234567890\"", "MPAN11 Entry \"01\"", "MPAN22 Entry \"34567890\"",
