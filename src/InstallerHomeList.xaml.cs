@@ -386,9 +386,9 @@ public partial class InstallerHomeList : ContentPage
 	private async void Handle_VOID_Job_Clicked(object sender, EventArgs e)
 	{
 		
-		// App.selectedJob is 0 for the blank-survey row, which cannot be voided. The check uses
-		// the current selection, not the row whose menu was opened.
-		if (App.selectedJob == 0)
+		// The blank-survey row has id 0 and cannot be voided. The check uses the row whose menu
+		// was opened, not the current selection.
+		if (((sender as MenuItem).BindingContext as jobModel).id == 0)
 		{
 			await DisplayAlert("Sorry", "Please select a Job!", "OK");
 			return;
@@ -404,7 +404,7 @@ public partial class InstallerHomeList : ContentPage
 		{
 			jobId = selectedJob.id,
 			external_job_id = selectedJob.job_id,
-			provider_id = App.selectedProvider,
+			provider_id = int.TryParse(selectedJob.provider_id, out int providerID) ? providerID : 0,
 			device_uuid = App.device_uuid,
 			postcode = selectedJob.postcode,
 			installer_id = App.installerID,
@@ -448,6 +448,8 @@ public partial class InstallerHomeList : ContentPage
 
 			if (selectedValue != null)
 			{
+				// The job fields are cleared first, so none is left over from an earlier selection.
+				resetVars();
 				App.selectedJob = selectedValue.id;
 				if (selectedValue.id > 0)
 				{
@@ -455,11 +457,12 @@ public partial class InstallerHomeList : ContentPage
 
 					listOSupplier = await App.Database.GetSupplierItemsAsync();
 
+					// provider_id is stored as text; one that is empty or not numeric gives 0, no
+					// supplier.
+					int.TryParse(selectedValue.provider_id, out int providerID);
 					foreach (supplierModel supp in listOSupplier)
 					{
-						// provider_id is stored as text, and int.Parse throws if it is not
-						// numeric. No catch surrounds this handler.
-						if (supp.id == int.Parse(selectedValue.provider_id))
+						if (supp.id == providerID)
 						{
 							App.supplierLogo = supp.logo;
 							break;
@@ -467,20 +470,20 @@ public partial class InstallerHomeList : ContentPage
 					}
 
 					App.selectedExternal_Job_ID = selectedValue.job_id;
-					App.selectedProvider = int.Parse(selectedValue.provider_id);
-					App.jobPostcode = selectedValue.postcode.Replace(" ", "");
+					App.selectedProvider = providerID;
+					App.jobPostcode = selectedValue.postcode?.Replace(" ", "") ?? "";
 					App.jobMPRN = selectedValue.mprn;
 
 					// mpan1 is split 2/3/3 into the three short fields, for example "12345678"
-					// becomes "12", "345", "678". Shorter values leave the fields as they were.
-					if (selectedValue.mpan1.Length >= 8)
+					// becomes "12", "345", "678". Shorter or missing values leave the fields empty.
+					if (selectedValue.mpan1?.Length >= 8)
 					{
 						App.jobMPAN11 = selectedValue.mpan1.Substring(0, 2);
 						App.jobMPAN12 = selectedValue.mpan1.Substring(2, 3);
 						App.jobMPAN13 = selectedValue.mpan1.Substring(5, 3);
 					}
 
-					if (selectedValue.mpan2.Length >= 13)
+					if (selectedValue.mpan2?.Length >= 13)
 					{
 						App.jobMPAN21 = selectedValue.mpan2.Substring(0, 2);
 						App.jobMPAN22 = selectedValue.mpan2.Substring(2, 8);

@@ -76,7 +76,8 @@ public class JobTests
              "tap Add Supplier", "type activationCode SUNNY2", "tap activate", "answer OK",
              "tap Refresh Jobs", "answer OK", "show", "select Jobs 1", "tap Start Survey", "show",
              "tap submit", "answer OK", "tap screen1Exit", "select reason 0", "tap screen1Next", "answer OK", "tap exitSurvey",
-             "select Jobs 1", "menu Jobs 1 VOID", "answer Yes", "show", "select Jobs 0", "tap Start Survey", "answer Sunny Power"]));
+             "select Jobs 2", "menu Jobs 0 VOID", "answer OK", "select Jobs 0", "menu Jobs 1 VOID", "answer Yes", "show",
+             "select Jobs 0", "tap Start Survey", "answer Sunny Power"]));
 
         Assert.DoesNotContain("JOB-1001", output[output.IndexOf("page: surveyEnd")..]);
         InOrder(output, "alert: Oops | Please check the Activation Code you entered - and try again.",
@@ -84,11 +85,22 @@ public class JobTests
             "alert: Message | That Supplier Code has already been Activated on this Device :)",
             "alert: Jobs | 3 Job(s) have been added or updated!", "1: JOB-1001  -  SW1A 1AA  -  Today 09:00",
             "page: surveyPage1", "postcode1 Entry \"SW1A\"", "postcode2 Entry \"1AA\"", "MPRN Entry \"1234567890\"", "MPAN11 Entry \"01\"", "MPAN22 Entry \"34567890\"",
-            "page: surveyEnd", "alert: Are you sure? | Are you sure you want to VOID Job JOB-1002", "Jobs list, 2 rows",
+            "page: surveyEnd", "alert: Sorry | Please select a Job!", "alert: Are you sure? | Are you sure you want to VOID Job JOB-1002", "Jobs list, 2 rows",
             "choose: For Which Supplier? [Green Energy / Sunny Power / Cancel]", "page: surveyPage1");
         Assert.DoesNotContain("JOB-1002", output[output.LastIndexOf("Jobs list")..]);
         Assert.Equal(["JOB-1001", "JOB-1002"], api.State["closed_jobs"].AsArray().Select(j => j.ToString()).Order());
         Assert.Equal("JOB-1001", (string)api.State["surveys"][0]["external_job_id"]);
+        Assert.Equal(2, (int)api.State["surveys"][1]["provider_id"]);
+
+        // A job sent with no supplier, postcode or first meter number is picked, then another job,
+        // whose survey starts with none of the first job's numbers.
+        using (var db = Phone.Database(device))
+        {
+            db.Insert(new jobModel { job_id = "JOB-9", provider_id = "", mpan2 = "1234567890123", appointment_date = DateTime.Now.ToString("yyyyMMdd") });
+        }
+        string next = Phone.Run(device, api.Url, "type password Secret123", "tap login", "select Jobs 1", "select Jobs 2", "tap Start Survey", "show");
+        Assert.DoesNotContain("app error", next);
+        InOrder(next, "page: surveyPage1", "postcode1 Entry \"CF10\"", "MPAN21 Entry \"\"");
     }
 
     [Fact]
