@@ -356,7 +356,7 @@ public partial class surveyPage1 : ContentPage
         // Whitespace is stripped before this is called here, so the optional \s? between the
         // outward and inward parts never has a space to match. For example, "SW1A1AA" matches
         // through the letter, letter, digit, letter outward branch followed by "1AA".
-        Regex postcodeRegex = new Regex("^([Gg][Ii][Rr] 0[Aa]{2})|((([A-Za-z][0-9]{1,2})|(([A-Za-z][A-Ha-hJ-Yj-y][0-9]{1,2})|(([A-Za-z][0-9][A-Za-z])|([A-Za-z][A-Ha-hJ-Yj-y][0-9][A-Za-z]?))))\\s?[0-9][A-Za-z]{2})$");
+        Regex postcodeRegex = new Regex("^(([Gg][Ii][Rr] 0[Aa]{2})|((([A-Za-z][0-9]{1,2})|(([A-Za-z][A-Ha-hJ-Yj-y][0-9]{1,2})|(([A-Za-z][0-9][A-Za-z])|([A-Za-z][A-Ha-hJ-Yj-y][0-9][A-Za-z]?))))\\s?[0-9][A-Za-z]{2}))$");
 
         if (postcodeRegex.IsMatch(inputPostcode))
         {

@@ -39,6 +39,7 @@ public class RulesTests : IDisposable
     [InlineData("M11AE", true)]
     [InlineData("SW1A", false)]
     [InlineData("1AA1AA", false)]
+    [InlineData("XSW1A1AA", false)]
     public void PostcodesAreChecked(string postcode, bool valid)
     {
         Assert.Equal(valid, surveyPage1.IsValidPostcode(postcode));
