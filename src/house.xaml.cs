@@ -451,10 +451,10 @@ public partial class house : ContentPage
 			{
 				// Offsets are measured from the screen centre in physical pixels. roomXLeft is
 				// negative, so the left-hand rooms start left of centre.
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft * Math.Round(ratio));
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs * Math.Round(ratio));
-				hotspotWidth = (float)(roomWidth * Math.Round(ratio));
-				hotspotHeight = (float)(roomHeight * Math.Round(ratio));
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft / ratio);
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs / ratio);
+				hotspotWidth = (float)(roomWidth / ratio);
+				hotspotHeight = (float)(roomHeight / ratio);
 			}
 			else
 			{
@@ -485,10 +485,10 @@ public partial class house : ContentPage
 		{
 			if (ratio < 1)
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight * Math.Round(ratio));
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs * Math.Round(ratio));
-				hotspotWidth = (float)(roomWidth * Math.Round(ratio));
-				hotspotHeight = (float)(roomHeight * Math.Round(ratio));
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight / ratio);
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs / ratio);
+				hotspotWidth = (float)(roomWidth / ratio);
+				hotspotHeight = (float)(roomHeight / ratio);
 			}
 			else
 			{
@@ -515,10 +515,10 @@ public partial class house : ContentPage
 		{
 			if (ratio < 1)
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft * Math.Round(ratio));
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround * Math.Round(ratio));
-				hotspotWidth = (float)(roomWidth * Math.Round(ratio));
-				hotspotHeight = (float)(roomHeight * Math.Round(ratio));
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft / ratio);
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround / ratio);
+				hotspotWidth = (float)(roomWidth / ratio);
+				hotspotHeight = (float)(roomHeight / ratio);
 			}
 			else
 			{
@@ -545,10 +545,10 @@ public partial class house : ContentPage
 		{
 			if (ratio < 1)
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight * Math.Round(ratio));
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround * Math.Round(ratio));
-				hotspotWidth = (float)(roomWidth * Math.Round(ratio));
-				hotspotHeight = (float)(roomHeight * Math.Round(ratio));
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight / ratio);
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround / ratio);
+				hotspotWidth = (float)(roomWidth / ratio);
+				hotspotHeight = (float)(roomHeight / ratio);
 			}
 			else
 			{
@@ -590,14 +590,14 @@ public partial class house : ContentPage
 	}
 
 	/// <summary>
-	/// This method reads iList by index, so it relies on the canvas having painted all four hot
-	/// spots first.
+	/// The ticks are placed from iList by index, so they wait until the canvas has painted all four
+	/// hot spots; a page that appears before its first paint shows them on its next appearance.
 	/// </summary>
 	private async void flagCompletedRooms()
     {
 		// The IsVisible check makes each tick animate only the first time its room is seen as
 		// done, not on every return to this page.
-		if (App.showBedroom && !bedroomTick.IsVisible)
+		if (App.showBedroom && !bedroomTick.IsVisible && iList.Count == 4)
         {
             bedroomTick.IsVisible = true;
             // buttonX is in physical pixels, while TranslationX is in device-independent units, so
@@ -619,7 +619,7 @@ public partial class house : ContentPage
             );
         }
 
-        if (App.showBathroom && !bathroomTick.IsVisible)
+        if (App.showBathroom && !bathroomTick.IsVisible && iList.Count == 4)
         {
             bathroomTick.IsVisible = true;
             bathroomTick.TranslationX = iList[1].buttonX / DeviceDisplay.MainDisplayInfo.Density + roomWidth / 3 / DeviceDisplay.MainDisplayInfo.Density;
@@ -633,7 +633,7 @@ public partial class house : ContentPage
             );
         }
 
-        if (App.showLivingroom && !livingroomTick.IsVisible)
+        if (App.showLivingroom && !livingroomTick.IsVisible && iList.Count == 4)
         {
             livingroomTick.IsVisible = true;
             livingroomTick.TranslationX = iList[2].buttonX / DeviceDisplay.MainDisplayInfo.Density + roomWidth / 3 / DeviceDisplay.MainDisplayInfo.Density;
@@ -647,7 +647,7 @@ public partial class house : ContentPage
             );
         }
 
-        if (App.showKitchen && !kitchenTick.IsVisible)
+        if (App.showKitchen && !kitchenTick.IsVisible && iList.Count == 4)
         {
             kitchenTick.IsVisible = true;
             kitchenTick.TranslationX = iList[3].buttonX / DeviceDisplay.MainDisplayInfo.Density + roomWidth / 3 / DeviceDisplay.MainDisplayInfo.Density;

@@ -46,7 +46,7 @@ namespace PelsaVo
 			}
 
 			// create a 6 digit reset code:
-			String r = RandomNumberGenerator.GetInt32 (0, 999999).ToString ("D6");
+			String r = RandomNumberGenerator.GetInt32 (0, 1000000).ToString ("D6");
 
 
 			// Save locally on their device as well:

@@ -68,6 +68,7 @@ public partial class surveyExitReason : ContentPage
                 return;
             App.isbuttonpressed = true;
             await Navigation.PopAsync();
+            App.isbuttonpressed = false;
         }
         catch(Exception x)
         {

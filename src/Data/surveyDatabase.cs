@@ -70,6 +70,7 @@ namespace PelsaVo.Data
                         await database.ExecuteAsync("DELETE FROM surveyModel");
                         await database.ExecuteAsync("DELETE FROM appModel");
                         await database.ExecuteAsync("DELETE FROM supplierModel");
+                        await database.ExecuteAsync("DELETE FROM jobModel");
                         returnStatus = "OK";
                         break;
                     default:    // no match of code ignore
