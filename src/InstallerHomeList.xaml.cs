@@ -385,17 +385,16 @@ public partial class InstallerHomeList : ContentPage
 
 	private async void Handle_VOID_Job_Clicked(object sender, EventArgs e)
 	{
-		
+		var selectedJob = (sender as MenuItem).BindingContext as jobModel;
+
 		// The blank-survey row has id 0 and cannot be voided. The check uses the row whose menu
 		// was opened, not the current selection.
-		if (((sender as MenuItem).BindingContext as jobModel).id == 0)
+		if (selectedJob.id == 0)
 		{
 			await DisplayAlert("Sorry", "Please select a Job!", "OK");
 			return;
 		}
 		
-
-		var selectedJob = (sender as MenuItem).BindingContext as jobModel;
 
 		// A void is saved as a survey record with reasonExit "VOID" and zero savings, with the
 		// start and end dates both set to now, so it goes through the same upload queue as a
