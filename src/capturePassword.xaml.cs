@@ -24,14 +24,13 @@ public partial class capturePassword : ContentPage
 
     async void Handle_Login_Clicked(object sender, EventArgs e)
     {
-        List<Models.appModel> password_1 = new List<Models.appModel>();
-        @password_1 = await App.Database.GetDeviceID();
+        List<Models.appModel> deviceItems = await App.Database.GetDeviceID();
 
         if (string.IsNullOrEmpty(password.Text))
         {
             await DisplayAlert("Incorrect Password", "Please enter a Password!", "OK");
         }
-        else if (Data.surveyDatabase.PasswordMatches(this.password.Text.ToString(), @password_1[0].password))
+        else if (Data.surveyDatabase.PasswordMatches(this.password.Text.ToString(), deviceItems[0].password))
         {
             Application.Current.MainPage = new AppShell();
         }

@@ -13,13 +13,13 @@ public partial class surveySummary : ContentPage
         App.isbuttonpressed = false;
         SizeChanged += delegate
         {
-            if (Height > 0.0)
+            if (Height > 0)
             {
                 // Font sizes follow page height. At a height of 600, the labels get 40 and the
                 // button gets 30.
-                lblTitle.FontSize = Height / 15.0;
-                totalValue.FontSize = Height / 15.0;
-                screen1Next.FontSize = Height / 20.0;
+                lblTitle.FontSize = Height / 15;
+                totalValue.FontSize = Height / 15;
+                screen1Next.FontSize = Height / 20;
             }
         };
     }
@@ -28,14 +28,14 @@ public partial class surveySummary : ContentPage
     {
         base.OnAppearing();
         // Zero or negative savings replaces both labels with praise, so no amount is ever shown.
-        if (App.totalSavings <= 0.0)
+        if (App.totalSavings <= 0)
         {
             lblTitle.Text = "You have done very well and are";
             totalValue.Text = "making some great savings!";
         }
         else
         {
-            totalValue.ScaleTo(1.0, 250u);
+            totalValue.ScaleTo(1, 250);
             totalValue.Text = "£ " + App.totalSavings.ToString() + " per year!";
         }
     }
@@ -47,11 +47,11 @@ public partial class surveySummary : ContentPage
         // Uses the same threshold as OnAppearing, so the message shown and the next screen agree.
         if (App.totalSavings <= 0)
         {
-            await base.Navigation.PushAsync(new surveyEnd());
+            await Navigation.PushAsync(new surveyEnd());
         }
         else
         {
-            await base.Navigation.PushAsync(new surveyEmail());
+            await Navigation.PushAsync(new surveyEmail());
         }
         screen1Next.IsEnabled = true;
     }
