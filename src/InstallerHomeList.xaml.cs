@@ -27,13 +27,13 @@ public partial class InstallerHomeList : ContentPage
 			ToolbarItem refreshTLI = new ToolbarItem
 			{
 				Text = "Refresh Jobs",
-				Command = new Command(toolboxHandler1)
+				Command = new Command(refreshJobsHandler)
 			};
 
 			ToolbarItem startTLI = new ToolbarItem
 			{
 				Text = "Start Survey",
-				Command = new Command(toolboxHandler)
+				Command = new Command(startSurveyHandler)
 			};
 
 			ToolbarItems.Add(refreshTLI);
@@ -44,7 +44,7 @@ public partial class InstallerHomeList : ContentPage
 			ToolbarItem startTLI = new ToolbarItem
 			{
 				Text = "Start New Survey",
-				Command = new Command(toolboxHandler)
+				Command = new Command(startSurveyHandler)
 			};
 
 			ToolbarItems.Add(startTLI);
@@ -114,17 +114,15 @@ public partial class InstallerHomeList : ContentPage
         {
 			Jobs.ItemsSource = null;
 
-            List<jobModel> listOSupplier = new List<jobModel>();
+            List<jobModel> listOJobs = await App.Database.GetJobItemsAsync();
 
-			listOSupplier = await App.Database.GetJobItemsAsync();
-
-			foreach (var list in listOSupplier)
+			foreach (var job in listOJobs)
 			{
-				if (list.appointment_date != "" && list.appointment_date.Length == 8)
+				if (job.appointment_date != "" && job.appointment_date.Length == 8)
 				{
-					if (list.appointment_date == DateTime.Now.ToString("yyyyMMdd"))
+					if (job.appointment_date == DateTime.Now.ToString("yyyyMMdd"))
 					{
-						list.appointment_date = "Today";
+						job.appointment_date = "Today";
 					}
 					else
 					{
@@ -132,7 +130,7 @@ public partial class InstallerHomeList : ContentPage
 						// "20240315" becomes "15/03/2024". The length check above keeps the
 						// Substring calls in range, and a date equal to today's shows as "Today"
 						// instead.
-						list.appointment_date = list.appointment_date.Substring(6, 2) + "/" + list.appointment_date.Substring(4, 2) + "/" + list.appointment_date.Substring(0, 4);
+						job.appointment_date = job.appointment_date.Substring(6, 2) + "/" + job.appointment_date.Substring(4, 2) + "/" + job.appointment_date.Substring(0, 4);
 					}
 				}			
 			}
@@ -147,12 +145,12 @@ public partial class InstallerHomeList : ContentPage
 			jobZero.appointment_time = "";
 			// The blank-survey row always sits at index 0 with id 0. Code elsewhere treats an id
 			// of 0 as "no real job", so a real job must never be given that id.
-			listOSupplier.Insert(0, jobZero);
+			listOJobs.Insert(0, jobZero);
 
 			// The list is hidden while it is rebound, and the ScrollView is re-measured afterwards
 			// so that the ListView inside it takes its new height.
 			Jobs.IsVisible = false;
-			Jobs.ItemsSource = listOSupplier;
+			Jobs.ItemsSource = listOJobs;
 
 			UpdateJobListView(Jobs);
 
@@ -181,9 +179,7 @@ public partial class InstallerHomeList : ContentPage
 
         try
         {
-            List<supplierModel> listOSupplier = new List<supplierModel>();
-
-			listOSupplier = await App.Database.GetSupplierItemsAsync();
+            List<supplierModel> listOSupplier = await App.Database.GetSupplierItemsAsync();
 
 			Suppliers.ItemsSource = listOSupplier;
 
@@ -237,7 +233,7 @@ public partial class InstallerHomeList : ContentPage
 		App.jobMPAN22 = "";
 		App.jobMPAN23 = "";
     }
-    private void toolboxHandler1()
+    private void refreshJobsHandler()
     {
 		refreshList();
     }
@@ -245,13 +241,11 @@ public partial class InstallerHomeList : ContentPage
 	private async void refreshList()
     {
 
-		int newJobsCount = 0;
-
 		Jobs.IsRefreshing = true;
 
 		await App.SendSurveys();
 
-		newJobsCount = await App.GetJobs();
+		int newJobsCount = await App.GetJobs();
 
 		if (newJobsCount > 0)
 		{
@@ -263,7 +257,7 @@ public partial class InstallerHomeList : ContentPage
 		Jobs.IsRefreshing = false;
     }
 
-    private async void toolboxHandler()
+    private async void startSurveyHandler()
     {
 
 		if (App.subscribed == "on")
@@ -278,9 +272,7 @@ public partial class InstallerHomeList : ContentPage
 
 					List<string> chooseName = new List<string>();
 
-					List<supplierModel> sList = new List<supplierModel>();
-
-					sList = await App.Database.GetSupplierItemsAsync();
+					List<supplierModel> sList = await App.Database.GetSupplierItemsAsync();
 
 					int supCount = 0;
 					int selId = 0;
@@ -301,7 +293,7 @@ public partial class InstallerHomeList : ContentPage
 					else
 					{
 
-						string sAction = await DisplayActionSheet("For Which Supplier?", "Cancel", null, chooseName.ToArray<string>());
+						string sAction = await DisplayActionSheet("For Which Supplier?", "Cancel", null, chooseName.ToArray());
 						if (sAction != "Cancel")
 						{
 							foreach (supplierModel s in sList)
@@ -361,9 +353,7 @@ public partial class InstallerHomeList : ContentPage
 
 			await App.Database.DeleteSupplier(selectedSupplier.id);
 
-			List<supplierModel> subscribedList = new List<supplierModel>();
-
-			subscribedList = await App.Database.SubscribedSuppliers();
+			List<supplierModel> subscribedList = await App.Database.SubscribedSuppliers();
 
 			// Subscription mode follows the suppliers that remain. When the last subscribed
 			// supplier is removed, the page falls back to supplier mode, but only the next time
@@ -442,8 +432,7 @@ public partial class InstallerHomeList : ContentPage
 
 		if (sender != null)
 		{
-			var item = ((ListView)sender).SelectedItem;
-			var selectedValue = item as jobModel;
+			var selectedValue = ((ListView)sender).SelectedItem as jobModel;
 
 			if (selectedValue != null)
 			{
@@ -452,9 +441,7 @@ public partial class InstallerHomeList : ContentPage
 				App.selectedJob = selectedValue.id;
 				if (selectedValue.id > 0)
 				{
-					List<supplierModel> listOSupplier = new List<supplierModel>();
-
-					listOSupplier = await App.Database.GetSupplierItemsAsync();
+					List<supplierModel> listOSupplier = await App.Database.GetSupplierItemsAsync();
 
 					// provider_id is stored as text; one that is empty or not numeric gives 0, no
 					// supplier.
