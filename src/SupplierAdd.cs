@@ -42,8 +42,7 @@ public partial class SupplierAdd : ContentPage
                 activationCode.Text = "installer_" + activationCode.Text.ToString();
 
 
-            List<supplierModel> sM = new List<supplierModel>();
-           sM = await App.Database.GetSupplierByActivationCode(activationCode.Text);
+            List<supplierModel> sM = await App.Database.GetSupplierByActivationCode(activationCode.Text);
             // The network is reached only when no stored supplier has this code. An already
             // activated code just shows a message and continues to navigation.
             if (sM.Count == 0)
@@ -59,8 +58,7 @@ public partial class SupplierAdd : ContentPage
                 }
 
 
-                List<appModel> deviceData = new List<appModel>();
-                deviceData = await App.Database.GetDeviceID();
+                List<appModel> deviceData = await App.Database.GetDeviceID();
                 if (deviceData.Count > 0)
                 {
                     if (deviceData[0].userID == "")
@@ -91,7 +89,6 @@ public partial class SupplierAdd : ContentPage
                         var supplier = root.Data.Supplier;
                         try
                         {
-                            List<appModel> checkD = new List<appModel>();
                             var deviceD = await App.Database.isDeviceSubscribed(App.installerID);
                             // A device that is already subscribed needs no password setup. Any
                             // other value sends the user to password setup once the supplier is

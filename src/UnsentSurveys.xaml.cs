@@ -35,8 +35,7 @@ namespace PelsaVo
                 int ii = 0;
                 listOfSurveysUnsent.Clear();
 
-                List<Models.surveyModel> mySurveys = new List<Models.surveyModel>();
-                mySurveys = await App.Database.GetSurveyItemsAsync("");
+                List<Models.surveyModel> mySurveys = await App.Database.GetSurveyItemsAsync("");
 
                 foreach (var survey in mySurveys)
                 {
@@ -140,8 +139,7 @@ namespace PelsaVo
                         var surveyItem = (sender as MenuItem).BindingContext as Models.unsentSurveyList;
 
                         string dataToEmail = "";
-                        List<Models.surveyModel> mySurveys = new List<Models.surveyModel>();
-                        mySurveys = await App.Database.GetSurveyItemsAsync("");
+                        List<Models.surveyModel> mySurveys = await App.Database.GetSurveyItemsAsync("");
 
                         foreach (var survey in mySurveys)
                         {

@@ -55,10 +55,9 @@ public partial class loader : ContentPage
         try
         {
 
-            List<Models.supplierModel> items = new List<Models.supplierModel>();
             // Any supplier row with subscription "on" means a password is expected; with no
             // supplier rows the device is removed and registration starts again.
-            items = await App.Database.GetSupplierItemsAsync();
+            List<Models.supplierModel> items = await App.Database.GetSupplierItemsAsync();
             if (items.Count > 0)
             {
                 foreach (var item in items)
@@ -77,16 +76,15 @@ public partial class loader : ContentPage
                 return;
             }
 
-            List<Models.appModel> adviceitems = new List<Models.appModel>();
-            adviceitems = await App.Database.GetDeviceID();
+            List<Models.appModel> deviceItems = await App.Database.GetDeviceID();
 
             // An empty device list throws here, and the catch below sends the user to Welcome.
-            App.device_uuid = adviceitems[0].deviceGUID;
-            App.installerID = adviceitems[0].userID;
-            App.installerName = adviceitems[0].userName;
-            App.resetEmail = adviceitems[0].email;
+            App.device_uuid = deviceItems[0].deviceGUID;
+            App.installerID = deviceItems[0].userID;
+            App.installerName = deviceItems[0].userName;
+            App.resetEmail = deviceItems[0].email;
 
-            App.subscribed = adviceitems[0].subscription;
+            App.subscribed = deviceItems[0].subscription;
 
             if (string.IsNullOrEmpty(App.device_uuid))
             {

@@ -104,7 +104,6 @@ namespace PelsaVo.Data
 
         public async Task<List<appModel>> isDeviceSubscribed(string UserID)
         {
-            var list = new List<appModel>();
             return (await database.QueryAsync<appModel>("SELECT subscription FROM appModel WHERE UserID = ?", UserID));
         }
 
@@ -142,8 +141,7 @@ namespace PelsaVo.Data
         {
             try
             {
-                var list = new List<jobModel>();
-                list = await database.QueryAsync<jobModel>("SELECT * FROM jobModel WHERE job_id = ?", JobID);
+                var list = await database.QueryAsync<jobModel>("SELECT * FROM jobModel WHERE job_id = ?", JobID);
                 if (list.Count == 0)
                 {
                     await database.ExecuteAsync("INSERT INTO jobModel (job_id, installer_id, provider_id, name, address, mprn, mpan1, mpan2, appointment_date, appointment_time, postcode) VALUES (?,?,?,?,?,?,?,?,?,?,?) ", JobID, InstallerID, ProviderID, Name, Address, MPRN, MPAN1, MPAN2, AppointmentDate, AppointmentTime, Postcode);
@@ -255,7 +253,6 @@ namespace PelsaVo.Data
 
         public async Task<List<supplierModel>> SubscribedSuppliers()
         {
-            var list = new List<supplierModel>();
             return (await database.QueryAsync<supplierModel>("SELECT subscription FROM supplierModel WHERE subscription = 'on'"));
         }
 
@@ -284,7 +281,7 @@ namespace PelsaVo.Data
         {
             // if * is passed then a full list of the supplier records is returned, usually used to check if there are any suppliers
             // in the database
-            List<supplierModel> list = new List<supplierModel>();
+            List<supplierModel> list;
             if (activationCode == "*")
             {
                 list = await database.QueryAsync<supplierModel>("SELECT activation_code FROM supplierModel");
@@ -320,7 +317,6 @@ namespace PelsaVo.Data
 
         public async Task<List<surveyModel>> GetSurveyItemsAsync(string status)
         {
-            var list = new List<surveyModel>();
             return (await database.QueryAsync<surveyModel>("SELECT * FROM surveyModel WHERE processedData = ?",status));
         }
 
