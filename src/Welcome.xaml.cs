@@ -138,12 +138,12 @@ public partial class Welcome : ContentPage
 
 
 
-                InstallerRoot root1 = JsonConvert.DeserializeObject<InstallerRoot>(jsonString);
+                InstallerRoot installerRoot = JsonConvert.DeserializeObject<InstallerRoot>(jsonString);
 
 
-                Models.Supplier supp = root1.Data.Supplier;
+                Models.Supplier supp = installerRoot.Data.Supplier;
 
-                Models.Installer installer = root1.Data.Installer;
+                Models.Installer installer = installerRoot.Data.Installer;
 
                 App.device_uuid = jsonData.device_uuid;
                 App.installerID = installer.Id.ToString();

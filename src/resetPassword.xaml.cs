@@ -46,11 +46,11 @@ namespace PelsaVo
 			}
 
 			// create a 6 digit reset code:
-			String r = RandomNumberGenerator.GetInt32 (0, 1000000).ToString ("D6");
+			String code = RandomNumberGenerator.GetInt32 (0, 1000000).ToString ("D6");
 
 
 			// Save locally on their device as well:
-			App.Database.UpdateDevicePasswordResetCode (App.installerID, r);
+			App.Database.UpdateDevicePasswordResetCode (App.installerID, code);
 
 
 			// email it out to them:
@@ -58,10 +58,10 @@ namespace PelsaVo
 			Newtonsoft.Json.Linq.JObject postData = new Newtonsoft.Json.Linq.JObject ();
 			postData.Add ("installer_id", App.installerID);
 			postData.Add ("installer_email", App.resetEmail);
-			postData.Add ("reset_code", r);
+			postData.Add ("reset_code", code);
 
 			// Globally contains the reset code required by the user to enter on this screen after they type their new password in:
-			App.passwordResetCode = r;
+			App.passwordResetCode = code;
 
 			// The response from the internet: starts with ERROR on failure.
 			response = await App.PostData ("resetPassword", postData.ToString ());

@@ -8,7 +8,7 @@ namespace PelsaVo;
 
 public partial class surveyEnd : ContentPage
 {
-    JObject oJasonObject = new JObject();
+    JObject oJsonObject = new JObject();
     public surveyEnd()
     {
         InitializeComponent();
@@ -40,55 +40,55 @@ public partial class surveyEnd : ContentPage
         try
         {
             // Store Local JSON Result Set Data
-            oJasonObject.Add("job_id", App.selectedJob);
-            oJasonObject.Add("external_job_id", App.selectedExternal_Job_ID);
-            oJasonObject.Add("supplier_id", App.selectedProvider);
-            oJasonObject.Add("device_uuid", App.device_uuid);
-            oJasonObject.Add("postcode", App.surveyPostcode);
-            oJasonObject.Add("installer_id", App.installerID);
-            oJasonObject.Add("survey_start_date", App.survey_start_date);
-            oJasonObject.Add("survey_end_date", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-            oJasonObject.Add("mprn", App.MPRN);
+            oJsonObject.Add("job_id", App.selectedJob);
+            oJsonObject.Add("external_job_id", App.selectedExternal_Job_ID);
+            oJsonObject.Add("supplier_id", App.selectedProvider);
+            oJsonObject.Add("device_uuid", App.device_uuid);
+            oJsonObject.Add("postcode", App.surveyPostcode);
+            oJsonObject.Add("installer_id", App.installerID);
+            oJsonObject.Add("survey_start_date", App.survey_start_date);
+            oJsonObject.Add("survey_end_date", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            oJsonObject.Add("mprn", App.MPRN);
             // MPAN parts are joined with single spaces; empty parts still leave the spaces, e.g. "
             // " when all three are blank.
-            oJasonObject.Add("mpan1", App.MPAN11 + " " + App.MPAN12 + " " + App.MPAN13);
-            oJasonObject.Add("mpan2", App.MPAN21 + " " + App.MPAN22 + " " + App.MPAN23);
+            oJsonObject.Add("mpan1", App.MPAN11 + " " + App.MPAN12 + " " + App.MPAN13);
+            oJsonObject.Add("mpan2", App.MPAN21 + " " + App.MPAN22 + " " + App.MPAN23);
             // A non-empty exit reason marks a refused survey: both consents are 0, and no email,
             // saving or hotspots are stored.
             if (App.reasonExit != "")
             {
-                oJasonObject.Add("survey_refused", App.reasonExit);
-                oJasonObject.Add("consent_survey", 0);
-                oJasonObject.Add("consent_marketing", 0);
+                oJsonObject.Add("survey_refused", App.reasonExit);
+                oJsonObject.Add("consent_survey", 0);
+                oJsonObject.Add("consent_marketing", 0);
             }
             else
             {
                 // Specific end survey scenario - nothing recommended (total saving is zero)
                 if (App.totalSavings == 0)
                 {
-                    oJasonObject.Add("consent_marketing", 0);
-                    oJasonObject.Add("consent_survey", 0);
-                    oJasonObject.Add("customer_email", "");
+                    oJsonObject.Add("consent_marketing", 0);
+                    oJsonObject.Add("consent_survey", 0);
+                    oJsonObject.Add("customer_email", "");
                 }
                 else
                 {
-                    oJasonObject.Add("consent_marketing", App.emailMarketing);
-                    oJasonObject.Add("consent_survey", 1);
-                    oJasonObject.Add("customer_email", App.emailAddress);
+                    oJsonObject.Add("consent_marketing", App.emailMarketing);
+                    oJsonObject.Add("consent_survey", 1);
+                    oJsonObject.Add("customer_email", App.emailAddress);
                 }
 
-                oJasonObject.Add("total_saving", App.totalSavings);
+                oJsonObject.Add("total_saving", App.totalSavings);
 
                 // Add hotspot results only if any exist
                 if (App.hotSpotList.Count > 0)
                 {
-                    oJasonObject.Add("hotspot", JToken.FromObject(App.hotSpotList));
+                    oJsonObject.Add("hotspot", JToken.FromObject(App.hotSpotList));
                 }
             }
 
             // Stored before the job is removed, so if the insert throws, the catch skips removal
             // and the job stays on the device.
-            await App.Database.InsertSurvey(oJasonObject.ToString().Replace("{{", "{").Replace("}}", "}"), "");
+            await App.Database.InsertSurvey(oJsonObject.ToString().Replace("{{", "{").Replace("}}", "}"), "");
             await App.Database.RemoveJob(App.selectedJob);
 
             // If subscribed, retrieve any other available jobs
