@@ -451,19 +451,19 @@ public partial class house : ContentPage
 			{
 				// Offsets are measured from the screen centre in physical pixels. roomXLeft is
 				// negative, so the left-hand rooms start left of centre.
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 			else
 			{
 				// Layout values are divided by the ratio, so a ratio of 1.5 turns roomWidth 290
 				// into about 193 pixels and roomXLeft -50 into about -33.
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 
 			var hotspot = new interactiveButton
@@ -485,17 +485,17 @@ public partial class house : ContentPage
 		{
 			if (ratio < 1)
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 			else
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopUpstairs / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 
 			var hotspot = new interactiveButton
@@ -515,17 +515,17 @@ public partial class house : ContentPage
 		{
 			if (ratio < 1)
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 			else
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXLeft / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 
 			var hotspot = new interactiveButton
@@ -545,17 +545,17 @@ public partial class house : ContentPage
 		{
 			if (ratio < 1)
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 			else
 			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + (float)(roomXRight / ratio);
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + (float)(roomTopGround / ratio);
-				hotspotWidth = (float)(roomWidth / ratio);
-				hotspotHeight = (float)(roomHeight / ratio);
+				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
+				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
+				hotspotWidth = roomWidth / ratio;
+				hotspotHeight = roomHeight / ratio;
 			}
 
 			var hotspot = new interactiveButton
