@@ -3,7 +3,7 @@ using Xunit;
 
 namespace PelsaVo.Tests;
 
-/// <summary>Job 1: where the app starts, from what the device holds.</summary>
+/// <summary>Launch routing: where the app starts, from what the device holds.</summary>
 public class LaunchTests
 {
     static supplierModel Supplier(string subscription) =>
