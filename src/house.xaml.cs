@@ -447,24 +447,14 @@ public partial class house : ContentPage
 		// Bedroom hot spot
 		try
 		{
-			if (ratio < 1)
-			{
-				// Offsets are measured from the screen centre in physical pixels. roomXLeft is
-				// negative, so the left-hand rooms start left of centre.
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
-			else
-			{
-				// Layout values are divided by the ratio, so a ratio of 1.5 turns roomWidth 290
-				// into about 193 pixels and roomXLeft -50 into about -33.
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
+			// Offsets are measured from the screen centre in physical pixels. roomXLeft is
+			// negative, so the left-hand rooms start left of centre.
+			// Layout values are divided by the ratio, so a ratio of 1.5 turns roomWidth 290
+			// into about 193 pixels and roomXLeft -50 into about -33.
+			hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
+			hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
+			hotspotWidth = roomWidth / ratio;
+			hotspotHeight = roomHeight / ratio;
 
 			var hotspot = new interactiveButton
 			{
@@ -483,20 +473,10 @@ public partial class house : ContentPage
 		// Bathroom hot spot
 		try
 		{
-			if (ratio < 1)
-			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
-			else
-			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
+			hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
+			hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopUpstairs / ratio;
+			hotspotWidth = roomWidth / ratio;
+			hotspotHeight = roomHeight / ratio;
 
 			var hotspot = new interactiveButton
 			{
@@ -513,20 +493,10 @@ public partial class house : ContentPage
 		// Livingroom hot spot
 		try
 		{
-			if (ratio < 1)
-			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
-			else
-			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
+			hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXLeft / ratio;
+			hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
+			hotspotWidth = roomWidth / ratio;
+			hotspotHeight = roomHeight / ratio;
 
 			var hotspot = new interactiveButton
 			{
@@ -543,20 +513,10 @@ public partial class house : ContentPage
 		// Kitchen hot spot
 		try
 		{
-			if (ratio < 1)
-			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
-			else
-			{
-				hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
-				hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
-				hotspotWidth = roomWidth / ratio;
-				hotspotHeight = roomHeight / ratio;
-			}
+			hotspotX = (float)(DeviceDisplay.MainDisplayInfo.Width / 2) + roomXRight / ratio;
+			hotspotY = (float)(DeviceDisplay.MainDisplayInfo.Height / 2) + roomTopGround / ratio;
+			hotspotWidth = roomWidth / ratio;
+			hotspotHeight = roomHeight / ratio;
 
 			var hotspot = new interactiveButton
 			{
