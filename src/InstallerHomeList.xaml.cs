@@ -436,7 +436,8 @@ public partial class InstallerHomeList : ContentPage
 
 			if (selectedValue != null)
 			{
-				// The job fields are cleared first, so none is left over from an earlier selection.
+				// The job fields are cleared first, so none is left over from an earlier selection,
+				// and choosing the blank-survey row leaves them all empty.
 				resetVars();
 				App.selectedJob = selectedValue.id;
 				if (selectedValue.id > 0)
@@ -475,12 +476,6 @@ public partial class InstallerHomeList : ContentPage
 						App.jobMPAN22 = selectedValue.mpan2.Substring(2, 8);
 						App.jobMPAN23 = selectedValue.mpan2.Substring(10, 3);
 					}
-				}
-				else
-				{
-					// Choosing the blank-survey row clears every job field left over from an
-					// earlier selection.
-					resetVars();
 				}
 			}
 		}
